@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 public class SplashscreenManager : MonoBehaviour {
