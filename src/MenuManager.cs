@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class ShipSelectManager : MonoBehaviour {
+public class MenuManager : MonoBehaviour {
 
 	public ScreenController screenController;
 
@@ -9,9 +9,19 @@ public class ShipSelectManager : MonoBehaviour {
 		// Starts fully black, then fades to clear.
 		screenController.SetAlpha (1f);
 		StartCoroutine (screenController.FadeBlack (0f));
+		if (PlayerPrefs.GetInt (LevelDataManager.TUTORIAL_PLAYER_PREF, 0) == 0) {
+			ShipSelected (1);
+		} else if (PlayerPrefs.GetInt (LevelDataManager.NEXT_PRESSED_PREF, 0) == 1) {
+			PlayerPrefs.SetInt (LevelDataManager.NEXT_PRESSED_PREF, 0);
+			foreach (MapShipController ship in FindObjectsOfType<MapShipController> ()) {
+				if (ship.level == PlayerPrefs.GetInt (LevelDataManager.CURRENT_LEVEL_PREF, 1))
+					StartCoroutine (ship.BlinkShip ());
+			}
+		}
 	}
 
 	public void ShipSelected(int shipID){
+		PlayerPrefs.SetInt (LevelDataManager.CURRENT_LEVEL_PREF, shipID);
 		StartCoroutine (LoadLevel (shipID));
 	}
 
