@@ -28,9 +28,9 @@ public class GlassTouchFeedback : MonoBehaviour {
 		Vector2 actualSize = GetActualSize(glassImage.rectTransform.sizeDelta);
 		Vector2 topLeft = (Vector2)glassImage.transform.position-actualSize/2;
 
-		// The offset uses the width for both axes, and the area is 85% of the size. For a 200x100
-		// image centred at (500,300), the area covers x 420 to 590 and y 265 to 350.
-		Rect glassRect = new Rect(topLeft.x+actualSize.x*0.15f,topLeft.y+actualSize.x*0.15f,actualSize.x*0.85f,actualSize.y*0.85f);
+		// Each axis is offset by 15% of its own size, and the area is 85% of the size. For a 200x100
+		// image centred at (500,300), the area covers x 430 to 600 and y 265 to 350.
+		Rect glassRect = new Rect(topLeft.x+actualSize.x*0.15f,topLeft.y+actualSize.y*0.15f,actualSize.x*0.85f,actualSize.y*0.85f);
 
 		if(glassRect.Contains(Input.mousePosition))
 		{

@@ -85,6 +85,8 @@ public class LevelManager : MonoBehaviour
         // preference must be set to a valid levelList index before the scene loads.
         currentLevel = LevelDataManager.instance.levelList[PlayerPrefs.GetInt("CURRENT_LEVEL", 1)];
         isTutorial = currentLevel.isTutorial;
+        isMidBoss = currentLevel.isMidBoss;
+        isBoss = currentLevel.isBoss;
         tutorialManager = gameObject.GetComponent<TutorialManager>();
         // Mathf.Max keeps the cooldown from dropping below its inspector value; for level 20 the
         // term is 0.2*20-3 = 1, raising 8 to 9 seconds, while levels below 15 add nothing.

@@ -28,8 +28,8 @@ public class ShipTextController : MonoBehaviour {
 			yield return new WaitForSeconds(timeBetweenTexts);
 			textObjs[i].SetActive(false);
 			if(i == textObjs.Length-1){
-				// Set to -1 so the loop's increment restarts at 1.
-				i = -1;
+				// Set to 0 so the loop's increment restarts at 1.
+				i = 0;
 			}
 		}
 	}
