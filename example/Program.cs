@@ -36,10 +36,14 @@ public static class Program
 				Engine.Run(float.Parse(argument, CultureInfo.InvariantCulture));
 				break;
 			case "click":
-				if (target != null)
+			case "show":
+				if (target == null && argument != string.Empty)
+					Console.WriteLine("no object " + argument);
+				else if (words[0] == "click")
 					Engine.Click(target);
 				else
-					Console.WriteLine("no object " + argument);
+					foreach (GameObject root in target == null ? Engine.Roots() : new GameObject[] { target })
+						Show(root.transform);
 				break;
 			case "tap":
 				string[] xy = argument.Split(' ');
@@ -47,13 +51,6 @@ public static class Program
 				break;
 			case "key":
 				Engine.Key((KeyCode)Enum.Parse(typeof(KeyCode), argument));
-				break;
-			case "show":
-				foreach (GameObject root in argument == string.Empty ? Engine.Roots() : new GameObject[] { target })
-				{
-					if (root != null)
-						Show(root.transform);
-				}
 				break;
 			case "load":
 				Application.LoadLevel(argument);

@@ -126,11 +126,9 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture;
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, name = texture.name };
+			return new Sprite { name = texture.name };
 		}
 	}
 
@@ -141,12 +139,6 @@ namespace UnityEngine
 		public void SetFloat(string name, float value)
 		{
 			floats[name] = value;
-		}
-
-		public float GetFloat(string name)
-		{
-			float value;
-			return floats.TryGetValue(name, out value) ? value : 0f;
 		}
 	}
 

@@ -191,11 +191,6 @@ namespace UnityEngine
 			return gameObject.GetComponent<T>();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			return gameObject.GetComponentInChildren<T>();
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return gameObject.GetComponentsInChildren<T>(includeInactive);
