@@ -29,7 +29,6 @@ public static class Program
 	{
 		string[] words = command.Trim().Split(new char[] { ' ' }, 2);
 		string argument = words.Length > 1 ? words[1] : string.Empty;
-		GameObject target = GameObject.Find(argument);
 		switch (words[0])
 		{
 			case "wait":
@@ -37,7 +36,8 @@ public static class Program
 				break;
 			case "click":
 			case "show":
-				if (target == null && argument != string.Empty)
+				GameObject target = argument == string.Empty ? null : GameObject.Find(argument);
+				if (target == null && (argument != string.Empty || words[0] == "click"))
 					Console.WriteLine("no object " + argument);
 				else if (words[0] == "click")
 					Engine.Click(target);
