@@ -423,6 +423,45 @@ public class GameTests
 	}
 
 	[Fact]
+	public void PCompletesALevelEscapeQuitsItAndReloadsTheMap()
+	{
+		using (Game game = new Game())
+		{
+			game.Level(2);
+			game.Run("key P", "wait 7");
+			Assert.True(Shown("Canvas/EndScreen"));
+			Assert.Equal(3, PlayerPrefs.GetInt("2_STARS"));
+			Assert.Equal(3, PlayerPrefs.GetInt("TOTAL_STARS"));
+			Assert.Equal(3, PlayerPrefs.GetInt("CURRENT_LEVEL"));
+			game.Run("key Escape");
+			Assert.EndsWith("[quit]\n", game.Output);
+
+			game.Load("MainMenu");
+			game.Run("wait 1");
+			int loads = game.Output.Split("[scene] MainMenu").Length;
+			game.Run("key Escape", "wait 1.1");
+			Assert.Equal(loads + 1, game.Output.Split("[scene] MainMenu").Length);
+		}
+	}
+
+	[Fact]
+	public void LegacyAnimationUIStaysOnlyOverAnAnimatedGraphic()
+	{
+		using (Game game = new Game())
+		{
+			PlayerPrefs.SetInt("CURRENT_LEVEL", 2);
+			game.Load("Gameplay Test");
+			Assert.True(Game.Get<LegacyAnimationUI>("Canvas/Legacy").enabled);
+			Assert.DoesNotContain("LegacyAnimationUI couldn't", game.Output);
+			GameObject bare = new GameObject("Bare");
+			LegacyAnimationUI legacy = bare.AddComponent<LegacyAnimationUI>();
+			bare.SetActive(true);
+			Assert.False(legacy.enabled);
+			Assert.EndsWith("LegacyAnimationUI couldn't find any Legacy Animated UI components in hierarchy object\n", game.Output);
+		}
+	}
+
+	[Fact]
 	public void GlassShowsTheTouchIconOnlyInsideItsArea()
 	{
 		using (Game game = new Game())
