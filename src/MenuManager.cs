@@ -13,8 +13,9 @@ public class MenuManager : MonoBehaviour {
 			ShipSelected (1);
 		} else if (PlayerPrefs.GetInt (LevelDataManager.NEXT_PRESSED_PREF, 0) == 1) {
 			PlayerPrefs.SetInt (LevelDataManager.NEXT_PRESSED_PREF, 0);
+			int currentLevel = PlayerPrefs.GetInt (LevelDataManager.CURRENT_LEVEL_PREF, 1);
 			foreach (MapShipController ship in FindObjectsOfType<MapShipController> ()) {
-				if (ship.level == PlayerPrefs.GetInt (LevelDataManager.CURRENT_LEVEL_PREF, 1))
+				if (ship.level == currentLevel)
 					StartCoroutine (ship.BlinkShip ());
 			}
 		}
