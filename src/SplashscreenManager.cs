@@ -14,6 +14,7 @@ public class SplashscreenManager : MonoBehaviour {
 	public CanvasGroup buttons;
 	public float splashFadeTime = 2f, loadingTime = 2f;
 	bool blinkParent = true;
+	IEnumerator blinkLoading;
 
 	// Use this for initialization
 	IEnumerator Start () {
@@ -23,7 +24,7 @@ public class SplashscreenManager : MonoBehaviour {
 		// Yielding a Coroutine waits until that routine has finished.
 		yield return LevelDataManager.instance.loadingRoutine;
 		Debug.Log (LevelDataManager.instance.levelList.Count);
-		StopCoroutine (BlinkLoadingText ());
+		StopCoroutine (blinkLoading);
 		StartCoroutine (BlinkPlay());
 	}
 
@@ -148,8 +149,9 @@ public class SplashscreenManager : MonoBehaviour {
 		}
 		// Makes the splash image transparent, so what lies beneath shows.
 		currentSplashscreen.color = Color.clear;
-		// Started without waiting, so the loading text blinks during the fade-in.
-		StartCoroutine (BlinkLoadingText ());
+		// Started without waiting, so the loading text blinks during the fade-in; Start stops it.
+		blinkLoading = BlinkLoadingText ();
+		StartCoroutine (blinkLoading);
 		yield return StartCoroutine (screenController.FadeBlack (0f));
 	}
 
