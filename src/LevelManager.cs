@@ -16,6 +16,7 @@ public class LevelManager : MonoBehaviour
     public GameObject[] alienList4;
     public GameObject[] alienTutorialList;
     private int[] timeCompletedList;
+    private int[] triesLostList;
     public List<GameObject> lifeList = new List<GameObject>();
     private List<AlienController> currentOrder = new List<AlienController>();
     private List<AlienController> lastOrder = new List<AlienController>();
@@ -288,6 +289,7 @@ public class LevelManager : MonoBehaviour
         // One completion time per stage; its length also bounds which stages GetStageScore will
         // score.
         timeCompletedList = new int[currentLevel.totalStages];
+        triesLostList = new int[currentLevel.totalStages];
         SetMaxTries();
         SetMaxHelp();
         if(!isTutorial)
@@ -731,9 +733,10 @@ public class LevelManager : MonoBehaviour
         helpWithoutWeapons = false;
         helpUsed = false;
         timeControl.StopClock();
-        // The stage time is saved before the index moves on; GetStageScore reads it by stage
-        // index.
+        // The stage time and lost tries are saved before the index moves on and the tries are
+        // reset; GetStageScore reads them by stage index.
         timeCompletedList[currentStage] = timeControl.GetTime();
+        triesLostList[currentStage] = totalTries - currentTries;
         uiManager.SetProgressText(currentStage+1, currentLevel.totalStages);
         Debug.Log("WELL DONE");
         StartCoroutine(SetNextStage());
@@ -977,9 +980,9 @@ public class LevelManager : MonoBehaviour
             return 0;
         }
         
-        // Both tries values are ints, so the factor is 1 only at full tries and 0 after any miss;
-        // 10 seconds with full tries gives 5000-790 = 4210.
-        return (maxScoreSequence - perSecondScoreReduction * timeCompletedList[stage]) * (currentTries/totalTries);
+        // The tries values are ints, so the factor is 1 only with no try lost and 0 after any
+        // miss; 10 seconds with full tries gives 5000-790 = 4210.
+        return (maxScoreSequence - perSecondScoreReduction * timeCompletedList[stage]) * ((totalTries - triesLostList[stage])/totalTries);
     }
 
     private IEnumerator LoadMain()

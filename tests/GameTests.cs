@@ -211,9 +211,10 @@ public class GameTests
 	}
 
 	[Theory]
-	[InlineData(20, 2)]
-	[InlineData(47, 1)]
-	public void SlowerStagesScoreFewerStars(int secondsPerStage, int stars)
+	[InlineData(20, false, 2)]
+	[InlineData(47, false, 1)]
+	[InlineData(0, true, 2)]
+	public void SlowerStagesAndAMissScoreFewerStars(int secondsPerStage, bool missFirstStage, int stars)
 	{
 		using (Game game = new Game())
 		{
@@ -222,7 +223,13 @@ public class GameTests
 			{
 				game.WaitForTurn();
 				game.Run("wait " + secondsPerStage);
-				game.Tap(game.Heard().ToArray());
+				List<string> heard = game.Heard();
+				if (missFirstStage && stage == 0)
+				{
+					game.Tap(OtherAlien(heard[0]));
+					game.WaitForTurn();
+				}
+				game.Tap(heard.ToArray());
 			}
 			game.Run("wait 7");
 			Assert.Equal(stars, PlayerPrefs.GetInt("2_STARS"));
