@@ -64,6 +64,7 @@ public class LevelManager : MonoBehaviour
     private TutorialManager tutorialManager;
     private bool helping = false;
     private bool isPaused;
+    private bool lockedBeforePause;
     public Transform weaponIntroParent;
     private List<int> weaponPositions = new List<int>();
     private bool introShown;
@@ -291,13 +292,13 @@ public class LevelManager : MonoBehaviour
         timeCompletedList = new int[currentLevel.totalStages];
         triesLostList = new int[currentLevel.totalStages];
         SetMaxTries();
-        SetMaxHelp();
         if(!isTutorial)
         {
             // Tutorial levels take their order from the TutorialManager, so no random sequence is
             // built here.
             SetRandomStage();
         } 
+        SetMaxHelp();
         uiManager.SetPlayActive();
     }
 
@@ -999,6 +1000,7 @@ public class LevelManager : MonoBehaviour
         if(started)
         {
             timeControl.ToggleClock();
+            lockedBeforePause = lockInput;
             lockInput = true;
             lastAlienClick = -1f;
         }
@@ -1013,7 +1015,7 @@ public class LevelManager : MonoBehaviour
         if(started)
         {
             timeControl.ToggleClock();
-            if(!playing)
+            if(!playing && !lockedBeforePause)
             {
                 lockInput = false;
             }
