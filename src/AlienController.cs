@@ -111,7 +111,7 @@ public class AlienController : MonoBehaviour
 		if(vibrates)
 		{
 			//wiggle only if it's not locked
-			Transform stabilizer = transform.FindChild("Stabilizer") as Transform;
+			Transform stabilizer = transform.FindChild("Stabilizer");
 			// The body only wiggles while the Stabilizer image is hidden.
 			if(stabilizer.GetComponent<Image>().enabled == false)
 			{

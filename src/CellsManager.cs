@@ -45,7 +45,7 @@ public class CellsManager : MonoBehaviour {
 		{
 			// Stars are saved under the cell name plus "_STARS"; a missing key gives 0 stars.
 			int starsAchieved = PlayerPrefs.GetInt(cellNameList[i] + "_STARS");
-			Transform Stars = cellList[i].transform.FindChild("Stars") as Transform;
+			Transform Stars = cellList[i].transform.FindChild("Stars");
 
 			List<Image> starList = new List<Image>();
 			starList.AddRange(Stars.GetComponentsInChildren<Image>());

@@ -31,10 +31,6 @@ public class LevelManager : MonoBehaviour
     public int totalTries = 2;
     private int currentTries = 2;
 
-    public LevelManager()
-    {
-    }
-
     public bool LockInput
     {
         get{ return lockInput; }
@@ -92,7 +88,7 @@ public class LevelManager : MonoBehaviour
         tutorialManager = gameObject.GetComponent<TutorialManager>();
         // Mathf.Max keeps the cooldown from dropping below its inspector value; for level 20 the
         // term is 0.2*20-3 = 1, raising 8 to 9 seconds, while levels below 15 add nothing.
-        helpCooldownTime = Mathf.Max(helpCooldownTime, helpCooldownTime + (0.2f * currentLevel.name - 3));;
+        helpCooldownTime = Mathf.Max(helpCooldownTime, helpCooldownTime + (0.2f * currentLevel.name - 3));
         // Weapon stages are picked only when the first weapon entry is not a sound variation;
         // variation levels apply their voice effect to every alien for the whole level instead.
         if(currentLevel.specialWeaponList != null &&  !currentLevel.specialWeaponList[0].soundVariation)
@@ -481,7 +477,7 @@ public class LevelManager : MonoBehaviour
                 newAlien = (list[UnityEngine.Random.Range(0, list.Count)] as GameObject);
                 list.Remove(newAlien);
             }
-            newAlien = (GameObject)Instantiate(newAlien);
+            newAlien = Instantiate(newAlien);
             newAlien.name = "Alien";
             newAlien.transform.SetParent(item.transform, false);
             newAlien.transform.localPosition = Vector3.zero;
@@ -631,13 +627,13 @@ public class LevelManager : MonoBehaviour
     {
         // Progress is computed before the index advances; the third correct sound of six fills 3/6
         // = 0.5 of the bar.
-        float fillPercent = (float)(currentAlien + 1)/(float)currentOrder.Count;
+        float fillPercent = (float)(currentAlien + 1)/currentOrder.Count;
         currentAlien++;
         Debug.Log("CORRECT");
         if(!uiManager.fillingProgressBar)
         {
             progressStart = uiManager.progressFiller.fillAmount;
-            progressEnd = 1f * fillPercent;
+            progressEnd = fillPercent;
             progressRoutine = StartCoroutine(uiManager.FillProgressBar(progressStart, progressEnd));
         }
         else
@@ -648,7 +644,7 @@ public class LevelManager : MonoBehaviour
             uiManager.fillingProgressBar = false;
             yield return progressRoutine;
             progressStart = uiManager.progressFiller.fillAmount;
-            progressEnd = 1f * fillPercent;
+            progressEnd = fillPercent;
             progressRoutine = StartCoroutine(uiManager.FillProgressBar(progressStart, progressEnd));
         }
 
