@@ -167,8 +167,7 @@ public class AlienController : MonoBehaviour
 
 	public void SetHypnoEffect()
 	{
-		GameObject hypno = transform.FindChild("Hypno").gameObject;
-		hypno.SetActive(true);
+		transform.FindChild("Hypno").gameObject.SetActive(true);
 	}
 	
 	void LateUpdate()

@@ -256,8 +256,7 @@ public class LevelManager : MonoBehaviour
     {
         foreach(GameObject a in alienList)
         {
-            var alien = a.GetComponentInChildren<AlienController>();
-            alien.SetHypnoEffect();
+            a.GetComponentInChildren<AlienController>().SetHypnoEffect();
         }
     }
 
@@ -380,8 +379,7 @@ public class LevelManager : MonoBehaviour
     private IEnumerator LoadShipSelect()
     {
         yield return StartCoroutine(screenController.FadeBlack(1));
-        AsyncOperation asyncLoadMenu = Application.LoadLevelAsync("MainMenu");
-        yield return asyncLoadMenu;
+        yield return Application.LoadLevelAsync("MainMenu");
     }
 
     public void Help()
@@ -445,8 +443,7 @@ public class LevelManager : MonoBehaviour
         List<UnityEngine.Object> list = new List<UnityEngine.Object>();
         // Outside the tutorial, each slot gets a different random alien prefab because chosen
         // prefabs are removed from this list.
-        UnityEngine.Object[] assets = Resources.LoadAll("Prefabs/Prototype/Aliens");
-        list.AddRange(assets);
+        list.AddRange(Resources.LoadAll("Prefabs/Prototype/Aliens"));
 
         // Any totalAliens value other than 2 or 3 uses the four-slot layout.
         switch(currentLevel.totalAliens)
@@ -497,9 +494,7 @@ public class LevelManager : MonoBehaviour
             // so soundsPerStage is expected to grow by one per stage there.
             while(currentOrder.Count != currentLevel.soundsPerStage[currentStage])
             {
-                var rndAlien = GetRandomAlien();
-                var alien = rndAlien.GetComponentInChildren<AlienController>();
-                currentOrder.Add(alien);
+                currentOrder.Add(GetRandomAlien().GetComponentInChildren<AlienController>());
             }
         } 
         else
@@ -509,9 +504,7 @@ public class LevelManager : MonoBehaviour
                 currentOrder.Add(lastOrder[i]);
             }
 
-            var rndAlien = GetRandomAlien();
-            var alien = rndAlien.GetComponentInChildren<AlienController>();
-            currentOrder.Add(alien);
+            currentOrder.Add(GetRandomAlien().GetComponentInChildren<AlienController>());
         }
         lastOrder.Clear();
         // The stage's order is kept so the next non-random stage can extend it.
@@ -871,15 +864,12 @@ public class LevelManager : MonoBehaviour
         int counter = 0;
         while(counter < alienList.Length)
         {
-            var parent = alienList[counter].transform;
-            var alien = parent.FindChild("Alien");
+            var alien = alienList[counter].transform.FindChild("Alien");
             alien.FindChild("AlienBase").GetComponent<Image>().enabled = false;
             alien.FindChild("Exit").GetComponent<Image>().enabled = true;
             alien.FindChild("Congrats").GetComponent<Image>().enabled = false;
-            var eyes = alien.FindChild("Eyes");
-            eyes.gameObject.SetActive(false);
-            var hypno = alien.FindChild("Hypno");
-            hypno.gameObject.SetActive(false);
+            alien.FindChild("Eyes").gameObject.SetActive(false);
+            alien.FindChild("Hypno").gameObject.SetActive(false);
             counter++;
         }
         float lerp = 0;
@@ -899,8 +889,7 @@ public class LevelManager : MonoBehaviour
     {
         for(int i = 0; i < alienList.Length; i++)
         {
-            var parent = alienList[i].transform;
-            var alien = parent.FindChild("Alien");
+            var alien = alienList[i].transform.FindChild("Alien");
             alien.FindChild("AlienBase").GetComponent<Image>().enabled = false;
             alien.FindChild("Congrats").GetComponent<Image>().enabled = true;
         }
@@ -958,8 +947,7 @@ public class LevelManager : MonoBehaviour
         int result = 0;
         for(int i = 0; i < timeCompletedList.Length; i++)
         {
-            var stageScore = GetStageScore(i);
-            result += stageScore;
+            result += GetStageScore(i);
         }
         // A zero or negative total, as from very slow stages, is replaced by 1000 so star math
         // always has a positive score.
@@ -1158,8 +1146,7 @@ public class LevelManager : MonoBehaviour
         while(aliens.Count < alienList.Length)
         {
             int randomAlien = UnityEngine.Random.Range(0, tempList.Count);
-            var alien = tempList[randomAlien].transform.parent;
-            aliens.Add(alien);
+            aliens.Add(tempList[randomAlien].transform.parent);
             tempList.Remove(tempList[randomAlien]);
         }
         yield return StartCoroutine(ShuffleAlienList(aliens));
@@ -1198,8 +1185,7 @@ public class LevelManager : MonoBehaviour
     {
         foreach(GameObject alienObj in alienList)
         {
-            var alien = alienObj.GetComponentInChildren<AlienController>();
-            alien.SetVoiceVariation1(show);
+            alienObj.GetComponentInChildren<AlienController>().SetVoiceVariation1(show);
         }
         yield return 0;
     }
@@ -1208,8 +1194,7 @@ public class LevelManager : MonoBehaviour
     {
         foreach(GameObject alienObj in alienList)
         {
-            var alien = alienObj.GetComponentInChildren<AlienController>();
-            alien.SetVoiceVariation2(show);
+            alienObj.GetComponentInChildren<AlienController>().SetVoiceVariation2(show);
         }
         yield return 0;
     }
@@ -1218,8 +1203,7 @@ public class LevelManager : MonoBehaviour
     {
         foreach(GameObject alienObj in alienList)
         {
-            var alien = alienObj.GetComponentInChildren<AlienController>();
-            alien.SetVoiceVariation3(show);
+            alienObj.GetComponentInChildren<AlienController>().SetVoiceVariation3(show);
         }
         yield return 0;
     }
@@ -1228,8 +1212,7 @@ public class LevelManager : MonoBehaviour
     {
         foreach(GameObject alienObj in alienList)
         {
-            var alien = alienObj.GetComponentInChildren<AlienController>();
-            alien.SetVoiceVariation4(show);
+            alienObj.GetComponentInChildren<AlienController>().SetVoiceVariation4(show);
         }
         yield return 0;
     }
@@ -1238,8 +1221,7 @@ public class LevelManager : MonoBehaviour
     {
         foreach(GameObject alienObj in alienList)
         {
-            var alien = alienObj.GetComponentInChildren<AlienController>();
-            alien.SetVoiceMono(show);
+            alienObj.GetComponentInChildren<AlienController>().SetVoiceMono(show);
         }
         yield return 0;
     }

@@ -15,9 +15,8 @@ public class MapShipController : MonoBehaviour
         // Holds at most three star images; a fourth child Image under "Stars" would overflow this
         // array.
         stars = new Image[3];
-        Image[] auxStars = transform.FindChild("Stars").GetComponentsInChildren<Image>();
         int i = 0;
-        foreach (Image star in auxStars)
+        foreach (Image star in transform.FindChild("Stars").GetComponentsInChildren<Image>())
         {
             // GetComponentsInChildren also returns the "Stars" object's own Image, so it is
             // skipped here.

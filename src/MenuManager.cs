@@ -29,14 +29,12 @@ public class MenuManager : MonoBehaviour {
 	IEnumerator LoadLevel(int shipID){
 		// The fade must finish before loading so the switch happens behind black.
 		yield return StartCoroutine (screenController.FadeBlack (1f));
-		AsyncOperation asyncLoadMenu = Application.LoadLevelAsync ("Gameplay Test");
-		yield return asyncLoadMenu;
+		yield return Application.LoadLevelAsync ("Gameplay Test");
 	}
 
 	IEnumerator LoadMainMenu(){
 		yield return StartCoroutine (screenController.FadeBlack (1f));
-		AsyncOperation asyncLoadMenu = Application.LoadLevelAsync ("MainMenu");
-		yield return asyncLoadMenu;
+		yield return Application.LoadLevelAsync ("MainMenu");
 	}
 
 	void Update(){

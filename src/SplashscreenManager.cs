@@ -113,8 +113,7 @@ public class SplashscreenManager : MonoBehaviour {
 		while (i < 1f) {
 			i+= Time.deltaTime;
 			float curAlpha = Mathf.Lerp(0f, 1f, i);
-			float buttonAlpha = Mathf.Lerp(1f, 0f, i);
-			buttons.alpha = buttonAlpha;
+			buttons.alpha = Mathf.Lerp(1f, 0f, i);
 			// Any language other than "PT" uses the UK text.
 			if(LanguageController.currentLanguage == "PT"){
 				introTextPT.color = new Color(introTextPT.color.r, introTextPT.color.g, introTextPT.color.b, curAlpha);
