@@ -107,8 +107,7 @@ public class LevelDataManager : MonoBehaviour {
 								// must be one percentage for each type.
 								specialWeapon.percent = float.Parse(percentages[count].Trim())/100;
 
-								// Types 8 to 11 are flagged as sound variations.
-								if((int)specialWeapon.type >= 8 && (int)specialWeapon.type <= 11)
+								if(specialWeapon.type >= SpecialWeaponsType.V1 && specialWeapon.type <= SpecialWeaponsType.V4)
 								{
 									specialWeapon.soundVariation = true;
 								}

@@ -80,7 +80,7 @@ public class MapShipController : MonoBehaviour
     {
         float i = 0.0f;
         bool enlarging = true;
-        Vector3  start = new Vector3(1, 1, 1);
+        Vector3  start = Vector3.one;
         Vector3 end = new Vector3(1.1f, 1.1f, 1.1f);
         while (true)
         {
@@ -114,7 +114,7 @@ public class MapShipController : MonoBehaviour
         {
             lockShip.gameObject.SetActive(false);
         }
-        gameObject.GetComponent<Image>().color = new Color(1, 1, 1, 1);
+        gameObject.GetComponent<Image>().color = Color.white;
         this.gameObject.GetComponent<Button>().interactable = true;
         this.gameObject.GetComponent<Animator>().enabled = true;
     }
